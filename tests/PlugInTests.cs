@@ -106,7 +106,7 @@ namespace GibbsCAMSpaceClaimPlugIn.Tests
 
             Assert.Empty(ShownErrors.While(() => plugIn.Dispatch(ExportCommand)));
 
-            for (int wait = 0; wait < 200 && !File.Exists(document); wait++)
+            for (int wait = 0; wait < 200 && (!File.Exists(document) || AddInGateKeeper.Busy); wait++)
                 Thread.Sleep(50);
             Assert.Equal(new[] { "base plate", "rib", "boss" }, File.ReadAllLines(document));
             Assert.Equal(new[] { document }, Directory.GetFiles(session));

@@ -290,7 +290,7 @@ namespace GibbsCAMSpaceClaimPlugIn
                     {
                         // A temporary-file name is used as the base name when the part has no name
                         // yet.
-                        string saveFileName = Path.GetFileNameWithoutExtension(Path.GetTempFileName());
+                        string saveFileName = Path.GetFileNameWithoutExtension(Path.GetRandomFileName());
                         StringBuilder fileName = new StringBuilder(1024);
                         UnsafeNativeGibbsCAMAPIs.gc_GetPartInfoS((int)UnsafeNativeGibbsCAMAPIs.tePartInfo.esPartName, fileName);
                         string currentFileName = fileName.ToString();
@@ -335,6 +335,9 @@ namespace GibbsCAMSpaceClaimPlugIn
 
                         // get the bridge and wait for a response when the file is opened into SpaceClaim
 
+                        // Held until the bridge work below ends, so no other command starts while
+                        // it runs.
+                        AddInGateKeeper bridgeGateKeeper = new AddInGateKeeper();
                         WaitCallback waitCallback = delegate(object param0)
                         {
                             try
@@ -363,10 +366,14 @@ namespace GibbsCAMSpaceClaimPlugIn
                                 // exception on a thread-pool thread would end the process.
                                 this.plugInHelper.DisplayError(ex);
                             }
+                            finally
+                            {
+                                bridgeGateKeeper.Dispose();
+                            }
                         };
 
-                        // Once the work is queued, the gatekeeper and the toolbar message are
-                        // released as Export returns, while the bridge work may still be running.
+                        // Once the work is queued, the toolbar message is cleared as Export
+                        // returns, while the bridge work may still be running.
                         ThreadPool.QueueUserWorkItem(waitCallback);
 
                         return true;
