@@ -136,11 +136,9 @@ namespace GibbsCAMSpaceClaimPlugIn
 
             UnsafeNativeGibbsCAMAPIs.gc_GetVersionString(version);
 
-            int[] v;
             // The native call writes exactly three ints, major, minor and build, so the array
             // length must be 3.
-            int[] apiVersion = new int[3];
-            v = apiVersion;
+            int[] v = new int[3];
 
             UnsafeNativeGibbsCAMAPIs.gc_GetAPIVersion(v);
 
@@ -338,7 +336,7 @@ namespace GibbsCAMSpaceClaimPlugIn
                         // Held until the bridge work below ends, so no other command starts while
                         // it runs.
                         AddInGateKeeper bridgeGateKeeper = new AddInGateKeeper();
-                        WaitCallback waitCallback = delegate(object param0)
+                        WaitCallback waitCallback = delegate(object state)
                         {
                             try
                             {
