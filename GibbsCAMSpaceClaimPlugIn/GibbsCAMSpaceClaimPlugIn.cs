@@ -408,10 +408,10 @@ namespace GibbsCAMSpaceClaimPlugIn
     {
         public MessageWrapper(string message)
         {
-            DisplayMessge(message);
+            DisplayMessage(message);
         }
 
-        public void DisplayMessge(string message)
+        public void DisplayMessage(string message)
         {
             UnsafeNativeGibbsCAMAPIs.gc_SetTBMessage(message);
         }
