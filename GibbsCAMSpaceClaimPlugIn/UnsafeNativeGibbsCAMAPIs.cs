@@ -75,7 +75,7 @@ namespace GibbsCAMSpaceClaimPlugIn
         public enum tePartInfo
         {
             /// <summary>
-            /// The implicit members esPartName through eiMachAxis5 take the values 0 to 28.
+            /// The implicit members esPartName through eiMachAxis5 take the values 0 to 29.
             /// </summary>
             esPartName,		/* part name					*/
             esPartComment,	/* part comment					*/
