@@ -286,7 +286,7 @@ namespace GibbsCAMSpaceClaimPlugIn
                 {
                     try
                     {
-                        // A temporary-file name is used as the base name when the part has no name
+                        // A random file name is used as the base name when the part has no name
                         // yet.
                         string saveFileName = Path.GetFileNameWithoutExtension(Path.GetRandomFileName());
                         StringBuilder fileName = new StringBuilder(1024);
